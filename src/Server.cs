@@ -29,18 +29,28 @@ namespace TorteTor
 
                 foreach (System.Diagnostics.Process process in proccesses)
                 {
+                    string processName;
+                    try
+                    {
+                        processName = process.ProcessName.ToLower();
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        // The process ended after GetProcesses listed it.
+                        continue;
+                    }
                     foreach (string value in valueList)
                     {
                         // Any process whose lowercased name merely contains an entry counts as a
                         // match.
-                        if (process.ProcessName.ToLower().Contains(value))
+                        if (processName.Contains(value))
                         {
                             bool isWhitelisted = false;
                             foreach (string w in whiteList)
                             {
                                 // A whitelist entry must equal the whole lowercased process name.
                                 // A partial match does not exempt it.
-                                if (process.ProcessName.ToLower() == w)
+                                if (processName == w)
                                 {
                                     isWhitelisted = true;
                                 }
@@ -86,8 +96,8 @@ namespace TorteTor
 
             while (true)
             {
-                // The listener is started and stopped around each request, so requests are served
-                // one at a time.
+                // Start does nothing once the listener runs, and this one thread serves requests
+                // one at a time; stopping it between requests dropped the ones that came meanwhile.
                 serverListener.Start();
 
                 //Listening for context & setting listener & response variables
@@ -108,7 +118,6 @@ namespace TorteTor
                 Thread.Sleep(ServerBehaviourInstance.SleepTime);
 
                 s.Close();
-                serverListener.Stop();
             }
         }
     }

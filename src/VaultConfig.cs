@@ -18,6 +18,12 @@ namespace TorteTor
         public static int PORT_ImageServer = 56702;
         public static int PORT_WSServer2 = 56703;
 
+        /// <summary>
+        /// Base address of the online content (store files and images); the environment variable
+        /// VAULTSERVER_CONTENT_URL replaces it, e.g. with a file:// address of a local copy.
+        /// </summary>
+        public static string ContentBaseURL = Environment.GetEnvironmentVariable("VAULTSERVER_CONTENT_URL") ?? "https://raw.githubusercontent.com/example-user/VaultServer/main/";
+
         //AppData Configs
         public static string AppDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "VaultServer");
         /// <summary>

@@ -1,5 +1,5 @@
 using TorteTor.VaultServer.BackendData;
-using TorteTor.VaultServer.BackendData.Generic;
+using static TorteTor.VaultServer.BackendData.Generic;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,5 @@
 using Newtonsoft.Json;
-using TorteTor.VaultServer.BackendData.Generic;
+using static TorteTor.VaultServer.BackendData.Generic;
 
 namespace TorteTor.VaultServer.Backend
 {

@@ -223,7 +223,7 @@ namespace TorteTor.VaultServer.Backend
 
             using (WebClient wc = new WebClient())
             {
-                string json = wc.DownloadString($"https://raw.githubusercontent.com/example-user/VaultServer/main/StoreFront{(int)sft}.json");
+                string json = wc.DownloadString($"{VaultConfig.ContentBaseURL}StoreFront{(int)sft}.json");
 
                 giftDropStoreResp = JsonConvert.DeserializeObject<GiftDropStore>(json);
             }

@@ -5,7 +5,7 @@ namespace TorteTor.VaultServer.BackendData
     /// <summary>
     /// Plain data holder for outfit entries; it has no behaviour of its own.
     /// </summary>
-    internal class OutfitItems
+    internal partial class OutfitItems
     {
         #region Outfits Data CLASS
         public class OutfitData

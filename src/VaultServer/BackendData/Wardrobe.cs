@@ -1,4 +1,3 @@
-using TorteTor.VaultK;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

@@ -8,10 +8,10 @@ using TorteTor.VaultServer.BackendData;
 using System.Web;
 using Newtonsoft.Json;
 using System.Linq;
-using TorteTor.VaultServer.Backend.Images;
-using TorteTor.VaultServer.BackendData.Activities;
-using TorteTor.VaultServer.BackendData.Generic;
-using TorteTor.VaultServer.BackendData.Wardrobe;
+using static TorteTor.VaultServer.Backend.Images;
+using static TorteTor.VaultServer.BackendData.Activities;
+using static TorteTor.VaultServer.BackendData.Generic;
+using static TorteTor.VaultServer.BackendData.Wardrobe;
 
 namespace TorteTor.VaultServer.ServerBehaviours
 {

@@ -45,7 +45,7 @@ namespace TorteTor.VaultServer.ServerBehaviours
                     // failure leaves the empty array as the reply.
                     using (WebClient webClient = new WebClient())
                     {
-                        image = webClient.DownloadData("https://raw.githubusercontent.com/example-user/VaultServer/main/Images/" + imageURI);
+                        image = webClient.DownloadData(VaultConfig.ContentBaseURL + "Images/" + imageURI);
                     }
                 }
                 catch { }
