@@ -1,8 +1,10 @@
 using Newtonsoft.Json.Linq;
+using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using Xunit;
 
 namespace TorteTor.Tests
@@ -35,7 +37,12 @@ namespace TorteTor.Tests
             {
                 try
                 {
-                    Assert.True(program.Process.WaitForExit(30000));
+                    // Mono can be late to tell that a child ended, so its closed ports tell it; the
+                    // notification server's port closes last, about a second after the name server's
+                    for (DateTime end = DateTime.Now.AddSeconds(30); VaultProgram.Ports.Any(VaultProgram.Listening); Thread.Sleep(100))
+                    {
+                        Assert.False(DateTime.Now > end, "The program still serves after 30 s");
+                    }
                 }
                 finally
                 {

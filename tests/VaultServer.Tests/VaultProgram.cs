@@ -22,6 +22,7 @@ namespace TorteTor.Tests
     {
         public static readonly string RepoPath = FindRepo(AppDomain.CurrentDomain.BaseDirectory);
         public const string Region = "jp";
+        public static readonly int[] Ports = { 56, 56700, 56701, 56702 };
         public readonly string DataPath = Path.Combine(Path.GetTempPath(), "vaultserver-tests-" + Guid.NewGuid());
         public string PlayersPath { get { return Path.Combine(DataPath, "config", "VaultServer", "Servers", "0", "Players"); } }
         public Process Process;
@@ -54,7 +55,7 @@ namespace TorteTor.Tests
             Process = Process.Start(start);
             Process.BeginOutputReadLine();
             Process.BeginErrorReadLine();
-            foreach (int port in new[] { 56, 56700, 56701, 56702 })
+            foreach (int port in Ports)
             {
                 WaitFor(() => Listening(port), "port " + port);
             }
@@ -86,7 +87,7 @@ namespace TorteTor.Tests
             }
         }
 
-        static bool Listening(int port)
+        public static bool Listening(int port)
         {
             try
             {
