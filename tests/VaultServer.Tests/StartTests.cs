@@ -1,10 +1,8 @@
 using Newtonsoft.Json.Linq;
-using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using Xunit;
 
 namespace TorteTor.Tests
@@ -39,10 +37,7 @@ namespace TorteTor.Tests
                 {
                     // Mono can be late to tell that a child ended, so its closed ports tell it; the
                     // notification server's port closes last, about a second after the name server's
-                    for (DateTime end = DateTime.Now.AddSeconds(30); VaultProgram.Ports.Any(VaultProgram.Listening); Thread.Sleep(100))
-                    {
-                        Assert.False(DateTime.Now > end, "The program still serves after 30 s");
-                    }
+                    program.WaitFor(() => !VaultProgram.Ports.Any(VaultProgram.Listening), "the program's ports to close", false);
                 }
                 finally
                 {

@@ -79,11 +79,14 @@ namespace TorteTor.Tests
             Directory.Delete(DataPath, true);
         }
 
-        public void WaitFor(Func<bool> condition, string what)
+        /// <summary>
+        /// Polls for up to 30 s; unless whileRunning is false, it fails at once when the program ended.
+        /// </summary>
+        public void WaitFor(Func<bool> condition, string what, bool whileRunning = true)
         {
             for (DateTime end = DateTime.Now.AddSeconds(30); !condition(); Thread.Sleep(100))
             {
-                Assert.False(DateTime.Now > end || Process.HasExited, "Timed out waiting for " + what);
+                Assert.False(DateTime.Now > end || whileRunning && Process.HasExited, "Timed out waiting for " + what);
             }
         }
 
