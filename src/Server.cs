@@ -106,7 +106,18 @@ namespace TorteTor
                 HttpListenerResponse response = context.Response;
                 string urlStr = request.RawUrl;
 
-                byte[] buffer = ServerBehaviourInstance.ProcessURI(urlStr, request);
+                byte[] buffer;
+                try
+                {
+                    buffer = ServerBehaviourInstance.ProcessURI(urlStr, request);
+                }
+                catch (Exception e)
+                {
+                    // A request that fails is answered with an error, and the server goes on.
+                    System.Console.WriteLine("An Exception Occurred while Processing :" + e.ToString());
+                    response.StatusCode = 500;
+                    buffer = new byte[0];
+                }
 
                 //Server between the client and this program sucks at writing
                 //So we have to do this to set a length limit on the writing process

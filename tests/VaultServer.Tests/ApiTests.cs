@@ -2,6 +2,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text;
 using Xunit;
 
@@ -87,6 +88,11 @@ namespace TorteTor.Tests
 
             Assert.Equal("2,1", string.Join(",", saved.Select(outfit => (string)outfit["Slot"])));
             Assert.True(JToken.DeepEquals(JToken.Parse(second), saved[1]));
+
+            program.Restart();
+            JToken afterRestart = program.PostJson("/api/avatar/v3/saved", first.Replace("\"1\"", "\"3\""));
+
+            Assert.Equal("2,1,3", string.Join(",", afterRestart.Select(outfit => (string)outfit["Slot"])));
         }
 
         long Tokens()
@@ -99,15 +105,29 @@ namespace TorteTor.Tests
         {
             Assert.Equal(new[] { 2, 1, 0 }, program.GetJson("/api/objectives/v1/myprogress")["Objectives"].Select(objective => (int)objective["Index"]));
             long before = Tokens();
+            string completedOne = "{\"Index\":1,\"Group\":0,\"Progress\":1,\"VisualProgress\":1,\"IsCompleted\":true,\"IsRewarded\":false}";
 
-            JToken completed = program.PostJson("/api/objectives/v1/updateobjective", "{\"Index\":1,\"Group\":0,\"Progress\":1,\"VisualProgress\":1,\"IsCompleted\":true,\"IsRewarded\":false}");
+            JToken completed = program.PostJson("/api/objectives/v1/updateobjective", completedOne);
             long afterCompleted = Tokens();
             program.Post("/api/objectives/v1/updateobjective", "{\"Index\":0,\"Group\":0,\"Progress\":1,\"VisualProgress\":1,\"IsCompleted\":true,\"IsRewarded\":true}");
+            JToken again = program.PostJson("/api/objectives/v1/updateobjective", completedOne);
+            program.Restart();
+            program.Post("/api/objectives/v1/updateobjective", completedOne);
 
             Assert.True((bool)completed["IsRewarded"]);
+            Assert.True((bool)again["IsRewarded"]);
             Assert.Equal(before + 10, afterCompleted);
             Assert.Equal(afterCompleted, Tokens());
             Assert.Contains(program.GetJson("/api/objectives/v1/myprogress")["Objectives"], objective => (int)objective["Index"] == 1 && (bool)objective["IsRewarded"]);
+        }
+
+        [Fact]
+        public void AFailingRequestIsAnsweredWithAnErrorAndTheServerGoesOn()
+        {
+            WebException failed = Assert.Throws<WebException>(() => program.Post("/api/settings/v2/set", "{"));
+
+            Assert.Equal(HttpStatusCode.InternalServerError, ((HttpWebResponse)failed.Response).StatusCode);
+            Assert.Equal("{\"ValidVersion\":true}", program.Get("/api/versioncheck/v1"));
         }
 
         [Fact]

@@ -51,7 +51,7 @@ namespace TorteTor.Tests
         [Fact]
         public void ASetSettingIsReadBackByANewProcess()
         {
-            program.Get("/api/settings/v2/");
+            program.Restart();
             program.Post("/api/settings/v2/set", "{\"Key\":\"QualitySettings\",\"Value\":\"4\"}");
 
             program.Restart();

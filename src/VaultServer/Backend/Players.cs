@@ -3,6 +3,7 @@ using static TorteTor.VaultServer.BackendData.Generic;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Web;
 
 namespace TorteTor.VaultServer.Backend
 {
@@ -24,9 +25,9 @@ namespace TorteTor.VaultServer.Backend
 
         public static RecNetActionComplete changeDisplayname(string postData)
         {
-            // Takes the text between the first and second '='. The text is not URL-decoded, and a
-            // body with no '=' throws.
-            string DisplayName = postData.Split('=')[1];
+            // Takes the text between the first and second '=', URL-decoded. A body with no '='
+            // throws.
+            string DisplayName = HttpUtility.UrlDecode(postData.Split('=')[1]);
             RecNetActionComplete respondObject = new RecNetActionComplete();
 
             if (!UsernameBlacklist.Contains(DisplayName))

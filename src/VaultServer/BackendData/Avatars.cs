@@ -138,14 +138,14 @@ namespace TorteTor.VaultServer.BackendData
         {
             SavedOutfit so = Newtonsoft.Json.JsonConvert.DeserializeObject<SavedOutfit>(postData);
 
-            for (int i = 0; i < savedOutfits.Count; i++)
+            for (int i = 0; i < SavedOutfits.Count; i++)
             {
-                if (so.Slot == savedOutfits[i].Slot)
+                if (so.Slot == SavedOutfits[i].Slot)
                 {
-                    savedOutfits.RemoveAt(i);
+                    SavedOutfits.RemoveAt(i);
                 }
             }
-            savedOutfits.Add(so);
+            SavedOutfits.Add(so);
             SaveSavedOutfits();
         }
 

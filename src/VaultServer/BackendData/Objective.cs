@@ -173,17 +173,20 @@ namespace TorteTor.VaultServer.BackendData {
             // The matched entry is removed and re-appended at the end, so the loop later meets it
             // again. By then IsRewarded is true, so the reward is granted only once. If no entry
             // matches, nothing is added but the state is still saved.
-            for (int i = 0; i < objectiveProgressInstance.Objectives.Count(); i++) {
-                if (objectiveProgressInstance.Objectives[i].Index == newObjective.Index) {
-                    objectiveProgressInstance.Objectives.RemoveAt(i);
-                    // The reward depends on the flags the client posts, so a report that already
-                    // carries IsRewarded true earns nothing.
+            // The getter loads the saved progress, or resets it on a new day, before the update.
+            List<ObjectiveEntry> objectives = ObjectiveProgressInstance.Objectives;
+            for (int i = 0; i < objectives.Count(); i++) {
+                if (objectives[i].Index == newObjective.Index) {
+                    // The reward depends on the flags the client posts and on the stored entry, so a
+                    // report that carries IsRewarded true, or of an entry already rewarded, earns nothing.
+                    newObjective.IsRewarded |= objectives[i].IsRewarded;
+                    objectives.RemoveAt(i);
                     if (newObjective.IsCompleted == true && newObjective.IsRewarded == false) {
                         // if this objective is complete but not rewarded, give the player a reward and mark it as rewarded.
                         newObjective.IsRewarded = true;
                         Storefront.AddBalance(CurrencyTypes.RecCenterTokens, 10);
                     }
-                    objectiveProgressInstance.Objectives.Add(newObjective);
+                    objectives.Add(newObjective);
                 }
             }
 

@@ -25,8 +25,7 @@ namespace TorteTor.VaultServer.BackendData
 
         static List<Generic.RecNetKeyValue> playerSettingsInstance;
         /// <summary>
-        /// Loads lazily on first access. SetValue reads the field directly, so it needs this getter
-        /// or LoadSettings to have run first.
+        /// Loads lazily on first access.
         /// </summary>
         public static List<Generic.RecNetKeyValue> PlayerSettingsInstance
         {
@@ -106,17 +105,17 @@ namespace TorteTor.VaultServer.BackendData
             }
 
             Generic.RecNetKeyValue newValues = JsonConvert.DeserializeObject<Generic.RecNetKeyValue>(jsonData);
-            for(int i = 0; i < playerSettingsInstance.Count; i++)
+            for(int i = 0; i < PlayerSettingsInstance.Count; i++)
             {
-                if (playerSettingsInstance[i].Key == newValues.Key)
+                if (PlayerSettingsInstance[i].Key == newValues.Key)
                 {
-                    playerSettingsInstance[i].Value = newValues.Value;
+                    PlayerSettingsInstance[i].Value = newValues.Value;
                     SaveSettings();
                     return;
                 }
             }
 
-            playerSettingsInstance.Add(newValues);
+            PlayerSettingsInstance.Add(newValues);
             SaveSettings();
         }
         #endregion

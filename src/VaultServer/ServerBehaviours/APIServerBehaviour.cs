@@ -145,7 +145,6 @@ namespace TorteTor.VaultServer.ServerBehaviours
 			if (uri.Contains("?"))
 			{
 				requestType = uri.Substring(uri.IndexOf('?') + 1);
-				requestType = HttpUtility.UrlDecode(requestType);
 				uri = uri.Substring(0, uri.IndexOf("?"));
 			}
 
