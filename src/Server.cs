@@ -12,7 +12,7 @@ namespace TorteTor
         /// <summary>
         /// Entries are lowercase because they are matched against the lowercased process name.
         /// </summary>
-        static string[] valueList = { "cheatengine", "cheat", "567" };
+        static string[] blackList = { "cheatengine", "cheat", "567" };
         static string[] whiteList = { "WhitelistGoesHere" };
 
         public VaultAntiHack()
@@ -39,7 +39,7 @@ namespace TorteTor
                         // The process ended after GetProcesses listed it.
                         continue;
                     }
-                    foreach (string value in valueList)
+                    foreach (string value in blackList)
                     {
                         // Any process whose lowercased name merely contains an entry counts as a
                         // match.
@@ -80,8 +80,8 @@ namespace TorteTor
             {
                 System.Console.WriteLine("Setting up " + ServerBehaviourInstance.ServerName + " Server... ");
 
-                Thread action = new Thread(StartListen);
-                action.Start();
+                Thread listenThread = new Thread(StartListen);
+                listenThread.Start();
             }
             catch (Exception e)
             {

@@ -165,11 +165,11 @@ namespace TorteTor.VaultServer.Backend
             {
                 int returnCost = 10;
 
-                foreach (StoreItem store in StoreItems) 
+                foreach (StoreItem storeItem in StoreItems) 
                 {
-                    if (store.PurchasableItemId == id)
+                    if (storeItem.PurchasableItemId == id)
                     {
-                        returnCost = (int)store.Prices[0].Price;
+                        returnCost = (int)storeItem.Prices[0].Price;
                     }
                 }
                 
@@ -180,10 +180,10 @@ namespace TorteTor.VaultServer.Backend
             public GiftDrop GetGiftDrop(int id)
             {
                 GiftDrop giftDropOut = new GiftDrop();
-                foreach (StoreItem store in StoreItems) {
-                    if (store.PurchasableItemId == id) 
+                foreach (StoreItem storeItem in StoreItems) {
+                    if (storeItem.PurchasableItemId == id) 
                     {
-                        giftDropOut = store.GiftDrops[0];
+                        giftDropOut = storeItem.GiftDrops[0];
                     }
                 }
                 return giftDropOut;

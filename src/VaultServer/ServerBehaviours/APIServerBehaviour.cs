@@ -141,10 +141,10 @@ namespace TorteTor.VaultServer.ServerBehaviours
 
 		public override byte[] ProcessURI(string uri, HttpListenerRequest request)
 		{
-			string requestType = "";
+			string queryString = "";
 			if (uri.Contains("?"))
 			{
-				requestType = uri.Substring(uri.IndexOf('?') + 1);
+				queryString = uri.Substring(uri.IndexOf('?') + 1);
 				uri = uri.Substring(0, uri.IndexOf("?"));
 			}
 
@@ -579,7 +579,7 @@ namespace TorteTor.VaultServer.ServerBehaviours
 							switch (urlSplit[4])
 							{
 								case "search":
-									value = HttpUtility.ParseQueryString(requestType).Get("value");
+									value = HttpUtility.ParseQueryString(queryString).Get("value");
 									LogMessage(urlSplit[3], LogMessageType.Error, "Rooms requested search for value: " + value);
 
 									data = ObjectToJsonBytes(Backend.Rooms.SearchRooms(value));
