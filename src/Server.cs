@@ -104,12 +104,11 @@ namespace TorteTor
                 HttpListenerContext context = serverListener.GetContext();
                 HttpListenerRequest request = context.Request;
                 HttpListenerResponse response = context.Response;
-                string urlStr = request.RawUrl;
 
                 byte[] buffer;
                 try
                 {
-                    buffer = ServerBehaviourInstance.ProcessURI(urlStr, request);
+                    buffer = ServerBehaviourInstance.ProcessURI(request.RawUrl, request);
                 }
                 catch (Exception e)
                 {

@@ -46,7 +46,7 @@ namespace TorteTor.VaultServer.Backend
 
             public static RewardBalanceModificationDTO CreateResponse(BalanceRewardTypes brt, int newBalance)
             {
-                RewardBalanceModificationDTO resp = new RewardBalanceModificationDTO
+                return new RewardBalanceModificationDTO
                 {
                     BalanceAddType = brt,
                     BaseAward = newBalance,
@@ -56,8 +56,6 @@ namespace TorteTor.VaultServer.Backend
                     Total = newBalance,
                     BalanceInGiftBox = true
                 };
-
-                return resp;
             }
         }
 
@@ -277,8 +275,7 @@ namespace TorteTor.VaultServer.Backend
             newBalance -= StorefrontRotation[data.StorefrontType].GetItemPrice(gd.GiftDropId);
             SaveBalance(data.CurrencyType, newBalance);
 
-            BalanceUpdateData bud = new BalanceUpdateData(pg, newBalance, data.CurrencyType);
-            return bud;
+            return new BalanceUpdateData(pg, newBalance, data.CurrencyType);
         }
 
         public class BalanceUpdateData

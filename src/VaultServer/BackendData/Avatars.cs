@@ -72,8 +72,7 @@ namespace TorteTor.VaultServer.BackendData
 
         public static void SetOutfit(string postData) 
         {
-            Outfit outfitResult = Newtonsoft.Json.JsonConvert.DeserializeObject<Outfit>(postData);
-            outfit = outfitResult;
+            outfit = Newtonsoft.Json.JsonConvert.DeserializeObject<Outfit>(postData);
             SaveOutfit();
         }
         

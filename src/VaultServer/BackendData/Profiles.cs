@@ -126,9 +126,7 @@ namespace TorteTor.VaultServer.BackendData
                     if (guidValue == null) throw new IndexOutOfRangeException(string.Format("Index Not Found: {0}", valueName));
 
                     string[] strID = guidValue.ToString().Split('-');
-                    uint id = UInt32.Parse(strID[0], System.Globalization.NumberStyles.HexNumber);
-
-                    return id;
+                    return UInt32.Parse(strID[0], System.Globalization.NumberStyles.HexNumber);
                 }
             }
         }

@@ -78,9 +78,8 @@ namespace TorteTor.VaultServer.ServerBehaviours
 						Console.WriteLine(HeaderLine);
 						if (HeaderLine.StartsWith("Content-Length: "))
                         {
-							string todata = HeaderLine.Remove(0, 16);
 							int contentLength;
-							if (int.TryParse(todata, out contentLength) && contentLength >= 0)
+							if (int.TryParse(HeaderLine.Remove(0, 16), out contentLength) && contentLength >= 0)
 							{
 								multiFormData.ContentLength = contentLength;
 							}
@@ -114,8 +113,7 @@ namespace TorteTor.VaultServer.ServerBehaviours
 					int readLength = (int)Math.Min(multiFormData.ContentLength, remaining);
                     if (isImage == true)
                     {
-						byte[] imagebytes = binaryReader.ReadBytes(readLength);
-						return imagebytes;
+						return binaryReader.ReadBytes(readLength);
 					}
 					else if (binaryReader.BaseStream.Position != binaryReader.BaseStream.Length)
                     {
