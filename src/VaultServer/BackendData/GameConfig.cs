@@ -19,7 +19,6 @@ namespace TorteTor.VaultServer.BackendData
         {
             new Entry
             {
-                // Queries hold space-separated tags, for example "#pvp #rro".
                 Key = "Screens.ForceVerification",
                 Value = "1",
                 StartTime = null,
@@ -27,6 +26,7 @@ namespace TorteTor.VaultServer.BackendData
             },
             new Entry
             {
+                // Queries hold space-separated tags, for example "#pvp #rro".
                 Key = "Door.Creative.Query",
                 Value = "#puzzle",
                 StartTime = null,
